@@ -1,0 +1,7 @@
+/// <summary>
+/// Lets enemies run their own setup when called.
+/// </summary>
+public interface IEnemySetup
+{
+    void Setup();
+}
