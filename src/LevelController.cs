@@ -261,13 +261,13 @@ public class LevelController : MonoBehaviour
                             break;
 
                         case 'w':
-                            // lines[i-1] and lines[i+1] are indexed in text order while i counts
-                            // world rows from the bottom, and j must lie inside the neighbouring
+                            // lines[reversed-1] is the text line above this row and
+                            // lines[reversed+1] the one below; j must lie inside the neighbouring
                             // line.
-                            if (i != 0 && lines[i-1][j] == 'f') {
+                            if (reversed != 0 && lines[reversed-1][j] == 'f') {
                                 prefabToInstantiate = WallBelowFloor;
                             }
-                            else if (i != lines.Length - 1 && lines[i+1][j] == 'f') {
+                            else if (reversed != lines.Length - 1 && lines[reversed+1][j] == 'f') {
                                 prefabToInstantiate = WallAboveFloor;
                             }
                             else {
