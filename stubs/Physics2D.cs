@@ -174,45 +174,45 @@ namespace UnityEngine
             return found;
         }
 
-        private static bool Overlap(Collider2D a, Collider2D b, float margin)
-        {
-            a.GetBounds(out Vector2 aMin, out Vector2 aMax);
-            b.GetBounds(out Vector2 bMin, out Vector2 bMax);
-            return aMin.x <= bMax.x + margin && bMin.x <= aMax.x + margin && aMin.y <= bMax.y + margin && bMin.y <= aMax.y + margin;
-        }
-
         /// <summary>
         /// Moves dynamic bodies, pushes them out of solid colliders, then sends the contact messages.
         /// </summary>
         internal static void Simulate(float deltaTime)
         {
             List<Collider2D> colliders = Colliders();
-            foreach (Collider2D own in colliders) {
-                Rigidbody2D body = own.attachedRigidbody;
-                if (body == null || body.bodyType != RigidbodyType2D.Dynamic || own.isTrigger) {
+            Rigidbody2D[] bodies = colliders.ConvertAll(c => c.attachedRigidbody).ToArray();
+            for (int i = 0; i < colliders.Count; i++) {
+                Collider2D own = colliders[i];
+                Rigidbody2D body = bodies[i];
+                if (body is null || body.bodyType != RigidbodyType2D.Dynamic || own.isTrigger) {
                     continue;
                 }
                 if (own == colliders.Find(c => c.attachedRigidbody == body && !c.isTrigger)) {
                     body.velocity += gravity * body.gravityScale * deltaTime;
                     body.transform.position += (Vector3)(body.velocity * deltaTime);
                 }
-                foreach (Collider2D other in colliders) {
-                    if (!other.isTrigger && other.attachedRigidbody != body) {
-                        PushOut(body, own, other);
+                for (int j = 0; j < colliders.Count; j++) {
+                    if (!colliders[j].isTrigger && !ReferenceEquals(bodies[j], body)) {
+                        PushOut(body, own, colliders[j]);
                     }
                 }
             }
 
+            Vector2[] min = new Vector2[colliders.Count];
+            Vector2[] max = new Vector2[colliders.Count];
+            for (int i = 0; i < colliders.Count; i++) {
+                colliders[i].GetBounds(out min[i], out max[i]);
+            }
             HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Count; i++) {
                 for (int j = i + 1; j < colliders.Count; j++) {
-                    Collider2D a = colliders[i];
-                    Collider2D b = colliders[j];
-                    Rigidbody2D bodyA = a.attachedRigidbody;
-                    Rigidbody2D bodyB = b.attachedRigidbody;
-                    if ((bodyA == null && bodyB == null) || bodyA == bodyB || !Overlap(a, b, ContactMargin)) {
+                    if ((bodies[i] is null && bodies[j] is null) || ReferenceEquals(bodies[i], bodies[j]) ||
+                        min[i].x > max[j].x + ContactMargin || min[j].x > max[i].x + ContactMargin ||
+                        min[i].y > max[j].y + ContactMargin || min[j].y > max[i].y + ContactMargin) {
                         continue;
                     }
+                    Collider2D a = colliders[i];
+                    Collider2D b = colliders[j];
                     now.Add((a, b));
                     Send(a, b, contacts.Contains((a, b)) ? "Stay2D" : "Enter2D");
                 }
