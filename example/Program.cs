@@ -118,6 +118,10 @@ public static class Program
             s.AppendLine("tutorial: " + Tutorial.textField.text);
         }
         s.AppendLine("hit bar " + Dots(scene.HitBar.gameObject, scene.HitBar.hitDots));
+        BossHitBar bossBar = UnityEngine.Object.FindObjectOfType<BossHitBar>();
+        if (bossBar != null) {
+            s.AppendLine("boss bar " + Dots(bossBar.gameObject, bossBar.hitDots));
+        }
         AudioSource music = scene.SoundManager.GetComponent<AudioSource>();
         s.AppendLine(F("music {0} {1:0.00}", music.isPlaying ? music.clip.name : "none", music.volume));
         s.AppendLine(F("keys {0} sound {1:0.##} music {2:0.##}", SettingsManager.Keyset, SettingsManager.SoundVolume, SettingsManager.MusicVolume));

@@ -135,6 +135,8 @@ public class CrystalBoss : MonoBehaviour {
 	private void DiePhase() {
 		if (phaseElapsedTime < endGameDelay) { return; }
 		LevelController.Instance.NextLevel();
+		// Moves on once; the dead boss stays until its level is removed.
+		enabled = false;
 	}
 
 	/// <summary>

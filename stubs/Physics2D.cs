@@ -191,9 +191,12 @@ namespace UnityEngine
                     body.velocity += gravity * body.gravityScale * deltaTime;
                     body.transform.position += (Vector3)(body.velocity * deltaTime);
                 }
-                for (int j = 0; j < colliders.Count; j++) {
-                    if (!colliders[j].isTrigger && !ReferenceEquals(bodies[j], body)) {
-                        PushOut(body, own, colliders[j]);
+                // Other bodies first, then the tiles, so a body pushed by another ends outside the ground.
+                foreach (bool tiles in new[] { false, true }) {
+                    for (int j = 0; j < colliders.Count; j++) {
+                        if (!colliders[j].isTrigger && !ReferenceEquals(bodies[j], body) && (bodies[j] is null) == tiles) {
+                            PushOut(body, own, colliders[j]);
+                        }
                     }
                 }
             }

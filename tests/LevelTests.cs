@@ -59,7 +59,9 @@ public class LevelTests : GameTest
     {
         StartLevel();
         Place(53.5f, 1f);
-        Assert.Contains("canvas menu", Run("frames 5"));
+        Assert.Contains("fade 0.9", Run("frames 6"));
+        Assert.Contains("level Boss(Clone) fade 1.00 1.00", Run("frames 200"));
+        Assert.Contains("canvas menu", Run("next", "frames 1"));
     }
 
     [Fact]
