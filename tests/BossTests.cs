@@ -140,6 +140,8 @@ public class BossTests : GameTest
         Assert.Empty(Summoned());
         Assert.Contains("canvas game", Run("frames 150"));
         Assert.Contains("canvas menu", Run("frames 60"));
-        Assert.Contains("music Title", Run("frames 60"));
+        string after = Run("frames 150");
+        Assert.Contains("level Boss(Clone) fade 1.00 1.00", after);
+        Assert.Contains("music Title 1.00", after);
     }
 }
