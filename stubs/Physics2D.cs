@@ -181,13 +181,14 @@ namespace UnityEngine
         {
             List<Collider2D> colliders = Colliders();
             Rigidbody2D[] bodies = colliders.ConvertAll(c => c.attachedRigidbody).ToArray();
+            HashSet<Rigidbody2D> moved = new HashSet<Rigidbody2D>();
             for (int i = 0; i < colliders.Count; i++) {
                 Collider2D own = colliders[i];
                 Rigidbody2D body = bodies[i];
                 if (body is null || body.bodyType != RigidbodyType2D.Dynamic || own.isTrigger) {
                     continue;
                 }
-                if (own == colliders.Find(c => c.attachedRigidbody == body && !c.isTrigger)) {
+                if (moved.Add(body)) {
                     body.velocity += gravity * body.gravityScale * deltaTime;
                     body.transform.position += (Vector3)(body.velocity * deltaTime);
                 }
