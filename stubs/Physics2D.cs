@@ -153,10 +153,31 @@ namespace UnityEngine
         public static Vector2 gravity = new Vector2(0f, -9.81f);
 
         private static HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
+        private static HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
 
         internal static void Clear()
         {
             contacts.Clear();
+        }
+
+        /// <summary>
+        /// The layer collision matrix: colliders on two ignored layers neither push nor touch each other.
+        /// </summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) {
+                ignoredLayers.Add((layer1, layer2));
+                ignoredLayers.Add((layer2, layer1));
+            }
+            else {
+                ignoredLayers.Remove((layer1, layer2));
+                ignoredLayers.Remove((layer2, layer1));
+            }
+        }
+
+        private static bool Ignored(Collider2D a, Collider2D b)
+        {
+            return ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer));
         }
 
         private static List<Collider2D> Colliders()
@@ -195,7 +216,7 @@ namespace UnityEngine
                 // Other bodies first, then the tiles, so a body pushed by another ends outside the ground.
                 foreach (bool tiles in new[] { false, true }) {
                     for (int j = 0; j < colliders.Count; j++) {
-                        if (!colliders[j].isTrigger && !ReferenceEquals(bodies[j], body) && (bodies[j] is null) == tiles) {
+                        if (!colliders[j].isTrigger && !ReferenceEquals(bodies[j], body) && (bodies[j] is null) == tiles && !Ignored(own, colliders[j])) {
                             PushOut(body, own, colliders[j]);
                         }
                     }
@@ -210,7 +231,7 @@ namespace UnityEngine
             HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Count; i++) {
                 for (int j = i + 1; j < colliders.Count; j++) {
-                    if ((bodies[i] is null && bodies[j] is null) || ReferenceEquals(bodies[i], bodies[j]) ||
+                    if ((bodies[i] is null && bodies[j] is null) || ReferenceEquals(bodies[i], bodies[j]) || Ignored(colliders[i], colliders[j]) ||
                         min[i].x > max[j].x + ContactMargin || min[j].x > max[i].x + ContactMargin ||
                         min[i].y > max[j].y + ContactMargin || min[j].y > max[i].y + ContactMargin) {
                         continue;

@@ -51,14 +51,19 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
-    public void ShotsStunAndKillAndDeathRemovesTheEnemy()
+    public void ShotsHurtInTheirWindowStunAndKillAndDeathRemovesTheEnemy()
     {
         StartLevel();
         Place(7.5f, 1f);
         Run("frames 2");
         Place(40f, 1f);
         EnemyController spiker = Enemy("Spiker");
-        Run("mouse 450 200", "frames 1", "press LeftControl", "frames 2", "release LeftControl", "frames 25");
+        Run("mouse 450 200", "frames 1", "press LeftControl", "frames 2", "release LeftControl");
+        Place(11f, 1f);
+        Run("frames 40", "press LeftAlt", "frames 2", "release LeftAlt", "frames 60");
+        Assert.Equal(2, spiker.hitPoints);
+        Place(40f, 1f);
+        Run("press LeftControl", "frames 30", "release LeftControl");
         Assert.Equal(1, spiker.hitPoints);
         Assert.False(spiker.ShouldUpdate);
         Run("frames 80");

@@ -55,6 +55,14 @@ public class LevelTests : GameTest
     }
 
     [Fact]
+    public void LoadRemovesTheOldEnemiesBeforeTheNextFrame()
+    {
+        StartLevel();
+        Object.FindObjectOfType<Floater>().transform.position = new Vector3(3f, 1f, 0f);
+        Assert.Contains("hp 10", Run("load Level1", "frames 1"));
+    }
+
+    [Fact]
     public void ExitDoorLeadsPastTheLastLevelToTheMenu()
     {
         StartLevel();
