@@ -25,6 +25,17 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
+    public void AWallGoneWithItsLevelNoLongerStopsThePlayer()
+    {
+        StartLevel();
+        Place(12f, 1f);
+        Run("press D", "frames 60", "release D");
+        Assert.InRange(PlayerPosition.x, 13.85f, 13.95f);
+        Run("load Level1", "frames 102", "press D", "frames 20");
+        Assert.True(PlayerPosition.x > 2.5f, "x " + PlayerPosition.x);
+    }
+
+    [Fact]
     public void ReleasingJumpEarlyGivesAShortHop()
     {
         StartLevel();
