@@ -151,7 +151,7 @@ public class BloaterController : MonoBehaviour, IEnemySetup {
         float newDist = Vector2.Distance(wanderStart, wanderEnd);
         float percent = currentDist / newDist;
         // Setup multiplies wanderTime, so it runs only once per object.
-        wanderTime *= newDist;
+        wanderTime *= newDist / (2f * wanderDistance);
 
         elapsedTime = wanderTime * percent;
     }

@@ -11,7 +11,7 @@ public class LevelController : MonoBehaviour
     public static LevelController Instance;
     /// <summary>
     /// Other scripts skip their Update while this is false; it stays false from ResetLevel,
-    /// StartLevel or NextLevel until a fade finishes.
+    /// StartLevel or NextLevel until the fade-in finishes.
     /// </summary>
     public static bool DoUpdates = true;
     /// <summary>
@@ -127,7 +127,7 @@ public class LevelController : MonoBehaviour
                 if (fadeElapsed >= levelFadeTime) {
                     fadeElapsed = 0f;
                     levelState = LevelState.Loading;
-                    DoUpdates = true;
+                    DoUpdates = false;
                 }
                 break;
 
@@ -228,6 +228,7 @@ public class LevelController : MonoBehaviour
         if (asset == null) {
             Debug.LogError("Level does not exist!");
             Application.Quit();
+            return;
         }
         
         // Carriage returns are removed so maps with CRLF endings still split into clean rows.
@@ -262,12 +263,12 @@ public class LevelController : MonoBehaviour
 
                         case 'w':
                             // lines[reversed-1] is the text line above this row and
-                            // lines[reversed+1] the one below; j must lie inside the neighbouring
-                            // line.
-                            if (reversed != 0 && lines[reversed-1][j] == 'f') {
+                            // lines[reversed+1] the one below; a neighbouring line too short to
+                            // reach j has no floor there.
+                            if (reversed != 0 && j < lines[reversed-1].Length && lines[reversed-1][j] == 'f') {
                                 prefabToInstantiate = WallBelowFloor;
                             }
-                            else if (reversed != lines.Length - 1 && lines[reversed+1][j] == 'f') {
+                            else if (reversed != lines.Length - 1 && j < lines[reversed+1].Length && lines[reversed+1][j] == 'f') {
                                 prefabToInstantiate = WallAboveFloor;
                             }
                             else {
@@ -300,7 +301,7 @@ public class LevelController : MonoBehaviour
         DoUpdates = false;
         levelState = LevelState.FadingIn;
 
-        LevelInfo info = holderPrefab.GetComponent<LevelInfo>();
+        LevelInfo info = levelData.GetComponent<LevelInfo>();
         if (info != null) {
             info.PlayerStart = playerStart;
         }

@@ -284,7 +284,7 @@ public class PlayerController : MonoBehaviour
         }
 
         Rect rectScreen = RectTransformToScreenSpace(leftWindow);
-        Vector2 leftWindowPosition = new Vector2((rectScreen.xMin + rectScreen.xMax) / 2f, (rectScreen.yMin + rectScreen.yMax) / 2f);
+        Vector2 leftWindowPosition = new Vector2((rectScreen.xMin + rectScreen.xMax) / 2f, Screen.height - (rectScreen.yMin + rectScreen.yMax) / 2f);
 
         float angle = Mathf.Atan2(mousePosition.y - leftWindowPosition.y, mousePosition.x - leftWindowPosition.x);
 
@@ -378,7 +378,7 @@ public class PlayerController : MonoBehaviour
 
     private void FixedUpdate()
     {
-        if (!LevelController.DoUpdates) {
+        if (!LevelController.DoUpdates || isDead) {
             return;
         }
 

@@ -266,6 +266,7 @@ public class SoundManager : MonoBehaviour
 
                 musicSource.Source.loop = false;
                 musicSource.Source.Play();
+                delaying = false;
 
                 if (fade)
                 {

@@ -65,10 +65,10 @@ public class Spiker : MonoBehaviour
         Vector2 dir = (playerPos - center).normalized;
 
         int layerMask = LayerMask.GetMask("Ground");
-        RaycastHit2D hit = Physics2D.Raycast(center, dir, shootDistance, layerMask);
+        RaycastHit2D hit = Physics2D.Raycast(center, dir, Mathf.Min(shootDistance, Vector2.Distance(center, playerPos)), layerMask);
 
-        // Any Ground hit within range blocks the shot; the ray only reaches shootDistance, so the
-        // distance check below covers farther players.
+        // Any Ground hit between the spiker and the player blocks the shot; the ray only reaches
+        // shootDistance, so the distance check below covers farther players.
         if (hit)
         {
             return;

@@ -56,8 +56,9 @@ public class SpriteAnimationController : MonoBehaviour
 
             frameNum += 1;
 
-            // At the end a chained animation takes over; otherwise the index wraps back to zero.
-            if (frameNum == currentAnimation.AnimationFrames.Count && currentAnimation.NextAnimation != "N/A")
+            // At the end a chained animation takes over; otherwise, or when it chains to itself, the
+            // index wraps back to zero.
+            if (frameNum == currentAnimation.AnimationFrames.Count && currentAnimation.NextAnimation != "N/A" && currentAnimation.NextAnimation != currentAnimation.Name)
             {
                 SetAnimation(currentAnimation.NextAnimation);
             }

@@ -200,6 +200,7 @@ namespace UnityEngine
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
         public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+        public static float Min(float a, float b) { return a < b ? a : b; }
         public static float Atan2(float y, float x) { return (float)System.Math.Atan2(y, x); }
         public static float Cos(float f) { return (float)System.Math.Cos(f); }
         public static float Sin(float f) { return (float)System.Math.Sin(f); }

@@ -22,13 +22,19 @@ public class EnemyTests : GameTest
     public void EnemyContactCostsAHitPointWithASidewaysKnockback()
     {
         StartLevel();
-        Place(28f, 1f);
+        Place(35f, 1f);
         string hit = Run("frames 1");
         Assert.Contains("hp 9", hit);
         Assert.Contains("hit bar 9/10", hit);
         Run("frames 30");
-        Assert.Equal(27.5f, PlayerPosition.x, 2);
+        Assert.Equal(34.5f, PlayerPosition.x, 2);
         Assert.Equal(1f, PlayerPosition.y, 2);
+
+        // A player that dies while running stays where it fell and does not jump.
+        Run("press A Escape", "frames 1", "release Escape");
+        Vector2 fallen = PlayerPosition;
+        Run("press Space", "frames 20");
+        Assert.Equal(fallen, PlayerPosition);
     }
 
     [Fact]
@@ -124,7 +130,8 @@ public class EnemyTests : GameTest
         EnemyController across = Enemy("BloaterHorizontal");
         EnemyController upDown = Enemy("BloaterVertical");
         float maxX = 0f, minY = 99f;
-        for (int i = 0; i < 400; i++) {
+        // Each pass keeps the speed of the default 10 units in 3 s, so 1.2 s covers a pass either way.
+        for (int i = 0; i < 60; i++) {
             Run("frames 1");
             maxX = System.Math.Max(maxX, Position(across).x);
             minY = System.Math.Min(minY, Position(upDown).y);
@@ -162,6 +169,8 @@ public class EnemyTests : GameTest
         StartLevel();
         Place(38.5f, 1f);
         Assert.Contains("projectiles 0", Run("frames 20"));
+        // A ledge behind the player, within range, does not block the sight.
+        Object.Instantiate(Tile(20, 4), new Vector3(40f, 2f, 0f), Quaternion.identity);
         Place(41f, 1f);
         Run("frames 2");
         Projectile shot = Object.FindObjectOfType<Projectile>();

@@ -48,6 +48,11 @@ public class LevelTests : GameTest
         StartLevel();
         Run("load Level1", "frames 1");
         Assert.Equal("Level1", scene.LevelController.transform.GetChild(0).name);
+        // Ledge's walls stand by a shorter line above and the empty line after its last newline.
+        Run("load Ledge", "frames 1");
+        Assert.StartsWith("WallBelowFloor", Tile(0, 1).name);
+        Assert.StartsWith("Wall(", Tile(3, 1).name);
+        Assert.StartsWith("Wall(", Tile(5, 1).name);
         Assert.False(quit);
 
         Run("load NoSuchLevel");

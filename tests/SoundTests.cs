@@ -11,7 +11,9 @@ public class SoundTests : GameTest
     [Fact]
     public void LevelMusicFadesInAndANewSongFollowsAnEndedOne()
     {
-        Run("start", "frames 2");
+        // The title song ends at 10 s; the level's song starts inside the wait that follows and
+        // still plays to its own end.
+        Run("frames 1950", "start", "frames 2");
         Assert.Equal("Caverns", Music.clip.name);
         Assert.InRange(Music.volume, 0.01f, 0.2f);
         Run("frames 50");
