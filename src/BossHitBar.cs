@@ -36,7 +36,7 @@ public class BossHitBar : MonoBehaviour {
         // The dot count rounds down. With 10 hit points out of 16 and 8 dots, 0.625 * 8 gives 5
         // dots. maxHitPoints must be above zero, and hitPoints must not exceed it, or i passes the
         // end of hitDots.
-        int numActivated = (int)(((float)enemyController.hitPoints / (float)maxHitPoints) * hitDots.Length);
+        int numActivated = (int)(((float)enemyController.hitPoints / maxHitPoints) * hitDots.Length);
         for (int i = 0; i < hitDots.Length; i++) {
             hitDots[i].SetActive(false);
         }

@@ -46,7 +46,7 @@ public class CrystalBoss : MonoBehaviour {
 
 	private EnemyController enemyController;
 
-	private CrystalBoss.Phase phase;
+	private Phase phase;
 
 	private SpriteAnimationController animationController;
 
@@ -99,16 +99,16 @@ public class CrystalBoss : MonoBehaviour {
 		Bob();
 		phaseElapsedTime += Time.deltaTime;
 		switch (phase) {
-		case CrystalBoss.Phase.Phase1:
+		case Phase.Phase1:
 			Phase1();
 			break;
-		case CrystalBoss.Phase.Phase2:
+		case Phase.Phase2:
 			Phase2();
 			break;
-		case CrystalBoss.Phase.Phase3:
+		case Phase.Phase3:
 			Phase3();
 			break;
-		case CrystalBoss.Phase.Die:
+		case Phase.Die:
 			DiePhase();
 			break;
 		}

@@ -87,7 +87,7 @@ public class CrystalBossSlave : MonoBehaviour
 
     private void Start()
     {
-        player = (FindObjectOfType<PlayerController>() as PlayerController).transform;
+        player = FindObjectOfType<PlayerController>().transform;
         animationController = GetComponent<SpriteAnimationController>();
     }
 
@@ -406,7 +406,7 @@ public class CrystalBossSlave : MonoBehaviour
             Vector2 dir = new Vector2( x, y ).normalized;
             Vector2 pos = center + dir * shardOffset;
 
-            Projectile projectile = Instantiate<GameObject>( shardPrefab, pos, Quaternion.identity ).GetComponent<Projectile>();
+            Projectile projectile = Instantiate( shardPrefab, pos, Quaternion.identity ).GetComponent<Projectile>();
             projectile.Direction = dir;
             projectile.origin = Projectile.Origin.Enemy;
         }

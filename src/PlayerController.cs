@@ -223,14 +223,14 @@ public class PlayerController : MonoBehaviour
         }
 
         GameObject go = Instantiate(gunPrefab);
-        go.layer = (int)gunWindow == 0 ? LayerMask.NameToLayer("Left") : LayerMask.NameToLayer("Right");
+        go.layer = gunWindow == GunWindow.Left ? LayerMask.NameToLayer("Left") : LayerMask.NameToLayer("Right");
 
         Gun gun = go.GetComponent<Gun>();
         gun.pc = this;
         gun.portalPoint = currentPortal.transform;
         gun.handPoint = this.gunPoint;
         // The gun is sent to the other window: 0 becomes 1 and 1 becomes 0.
-        gun.destinationWindow = (PlayerController.GunWindow)(1 - (int)gunWindow);
+        gun.destinationWindow = (GunWindow)(1 - (int)gunWindow);
 
         HasGun = false;
     }
@@ -241,7 +241,7 @@ public class PlayerController : MonoBehaviour
         LayerMask layer = default;
         GameObject prefabToUse = null;
 
-        if ((int)gunWindow == 0) {
+        if (gunWindow == GunWindow.Left) {
             prefabToUse = GreenProjectilePrefab;
             layer = LayerMask.NameToLayer("Left");
         }
