@@ -87,8 +87,7 @@ public class BloaterController : MonoBehaviour, IEnemySetup {
         // The rays start from inside the bloater's tile, offset from its corner origin, so they do
         // not graze the edges of neighbouring tiles.
         Vector2 rayStart = new Vector2(0.4f, 0.4f);
-        ContactFilter2D filter;
-        filter = new ContactFilter2D();
+        ContactFilter2D filter = new ContactFilter2D();
         List<RaycastHit2D> results = new List<RaycastHit2D>();
         filter.useLayerMask = true;
         filter.layerMask = LayerMask.GetMask("Ground");

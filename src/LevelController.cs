@@ -241,10 +241,9 @@ public class LevelController : MonoBehaviour
 
             string line = lines[reversed];
             for (int j = 0; j < line.Length; j++) {
-                GameObject prefabToInstantiate = null;
                 // Characters mapped in the prefabs list take priority over the built-in f, w and p
                 // codes.
-                prefabToInstantiate = FindPrefab(line[j]);
+                GameObject prefabToInstantiate = FindPrefab(line[j]);
                 if (prefabToInstantiate == null) {
                     switch (line[j]) {
                         case 'f':

@@ -200,15 +200,13 @@ public class PlayerController : MonoBehaviour
         offset += (Vector2)transform.position;
         int layerMask = LayerMask.GetMask("Ground");
 
-        float distance = castDistance;
-
-        if (Physics2D.Raycast(offset, Vector2.down, distance, layerMask)) {
+        if (Physics2D.Raycast(offset, Vector2.down, castDistance, layerMask)) {
             castsHitGround[0] = true;
         }
-        if (Physics2D.Raycast(offset + pos, Vector2.down, distance, layerMask)) {
+        if (Physics2D.Raycast(offset + pos, Vector2.down, castDistance, layerMask)) {
             castsHitGround[1] = true;
         }
-        if (Physics2D.Raycast(offset - pos, Vector2.down, distance, layerMask)) {
+        if (Physics2D.Raycast(offset - pos, Vector2.down, castDistance, layerMask)) {
             castsHitGround[2] = true;
         }
 

@@ -26,9 +26,7 @@ public class Spiker : MonoBehaviour
     {
         enemyController = GetComponent<EnemyController>();
 
-        PlayerController player = FindObjectOfType<PlayerController>();
-
-        this.player = player.transform;
+        player = FindObjectOfType<PlayerController>().transform;
 
         // Shots and sight checks start from the tile centre, assuming a 1×1 sprite anchored at its
         // corner.
