@@ -46,31 +46,31 @@ public class Crawler : MonoBehaviour, IEnemySetup {
 	/// </summary>
 	public void Setup() {
 		NavDirection direction = FindStartingNavDirection();
-		Vector2 goDirection, testDirection;
+		Vector2 groundDirection, moveDirection;
 		Vector2 pivot = new Vector2(0.5f, 0.5f);
 		switch (direction) {
 		case NavDirection.Right:
-			goDirection = Vector2.down;
-			testDirection = Vector2.left;
+			groundDirection = Vector2.down;
+			moveDirection = Vector2.left;
 			break;
 		case NavDirection.Up:
-			goDirection = Vector2.right;
-			testDirection = Vector2.down;
+			groundDirection = Vector2.right;
+			moveDirection = Vector2.down;
 			break;
 		case NavDirection.Left:
-			goDirection = Vector2.up;
-			testDirection = Vector2.right;
+			groundDirection = Vector2.up;
+			moveDirection = Vector2.right;
 			break;
 		default:
-			goDirection = Vector2.left;
-			testDirection = Vector2.up;
+			groundDirection = Vector2.left;
+			moveDirection = Vector2.up;
 			break;
 		}
 		NavStretch stretch;
 		// The first search walks backwards to find the corner where the current side began. The
 		// second walks forwards to find where it ends.
-		Vector2 start = FindNavPoint((Vector2) transform.position + pivot, goDirection, testDirection);
-		Vector2 end = FindNavPoint(start, goDirection, -testDirection);
+		Vector2 start = FindNavPoint((Vector2) transform.position + pivot, groundDirection, moveDirection);
+		Vector2 end = FindNavPoint(start, groundDirection, -moveDirection);
 		Vector2 startingPoint = start;
 		do {
 			stretch = new NavStretch();
@@ -87,28 +87,28 @@ public class Crawler : MonoBehaviour, IEnemySetup {
 				return;
 			}
 			start = end;
-			// Each turn is picked from the ground around the corner just reached. The test
+			// Each turn is picked from the ground around the corner just reached. The move
 			// direction points forward, so the search stops at a wall or an outside edge.
 			direction = GetNavDirection(start, direction);
 			switch (direction) {
 			case NavDirection.Right:
-				goDirection = Vector2.down;
-				testDirection = Vector2.right;
+				groundDirection = Vector2.down;
+				moveDirection = Vector2.right;
 				break;
 			case NavDirection.Up:
-				goDirection = Vector2.right;
-				testDirection = Vector2.up;
+				groundDirection = Vector2.right;
+				moveDirection = Vector2.up;
 				break;
 			case NavDirection.Left:
-				goDirection = Vector2.up;
-				testDirection = Vector2.left;
+				groundDirection = Vector2.up;
+				moveDirection = Vector2.left;
 				break;
 			default:
-				goDirection = Vector2.left;
-				testDirection = Vector2.down;
+				groundDirection = Vector2.left;
+				moveDirection = Vector2.down;
 				break;
 			}
-			end = FindNavPoint(start, goDirection, testDirection);
+			end = FindNavPoint(start, groundDirection, moveDirection);
 		} while (end != startingPoint);
 		stretch = new NavStretch();
 		stretch.StartPoint = start - pivot;
@@ -131,31 +131,31 @@ public class Crawler : MonoBehaviour, IEnemySetup {
 
 	private NavDirection GetNavDirection(Vector2 start, NavDirection oldDirection) {
 		int groundLayer = LayerMask.GetMask("Ground");
-		Vector2 testDirection;
-		Vector2 raysEast;
+		Vector2 groundDirection;
+		Vector2 moveDirection;
 		switch (oldDirection) {
 		case NavDirection.Right:
-			testDirection = Vector2.down;
-			raysEast = Vector2.right;
+			groundDirection = Vector2.down;
+			moveDirection = Vector2.right;
 			break;
 		case NavDirection.Up:
-			testDirection = Vector2.right;
-			raysEast = Vector2.up;
+			groundDirection = Vector2.right;
+			moveDirection = Vector2.up;
 			break;
 		case NavDirection.Left:
-			testDirection = Vector2.up;
-			raysEast = Vector2.left;
+			groundDirection = Vector2.up;
+			moveDirection = Vector2.left;
 			break;
 		default:
-			testDirection = Vector2.left;
-			raysEast = Vector2.down;
+			groundDirection = Vector2.left;
+			moveDirection = Vector2.down;
 			break;
 		}
-		if (Physics2D.Raycast(start, raysEast, 1f, groundLayer)) {
+		if (Physics2D.Raycast(start, moveDirection, 1f, groundLayer)) {
 			// Ground straight ahead is an inner corner, so the crawler turns counterclockwise to
 			// climb it. No ground underneath is an outer corner, so it wraps clockwise.
 			return (NavDirection) (((int) oldDirection + 1) % 4);
-		} else if (!Physics2D.Raycast(start, testDirection, 1f, groundLayer)) {
+		} else if (!Physics2D.Raycast(start, groundDirection, 1f, groundLayer)) {
 			return (NavDirection) (((int) oldDirection + 3) % 4);
 		}
 		return oldDirection;
@@ -163,9 +163,9 @@ public class Crawler : MonoBehaviour, IEnemySetup {
 
 	/// <summary>
 	/// The loop has no bound. It stops only when it hits a wall in moveDirection or reaches the end
-	/// of the ground along testDirection. The start point itself is never judged as an edge.
+	/// of the ground along groundDirection. The start point itself is never judged as an edge.
 	/// </summary>
-	private Vector2 FindNavPoint(Vector2 start, Vector2 testDirection, Vector2 moveDirection) {
+	private Vector2 FindNavPoint(Vector2 start, Vector2 groundDirection, Vector2 moveDirection) {
 		int groundLayer = LayerMask.GetMask("Ground");
 		Vector2 startingPoint = start;
 		while(true) {
@@ -173,7 +173,7 @@ public class Crawler : MonoBehaviour, IEnemySetup {
 				return start;
 			}
 			if (start != startingPoint) {
-				if (!Physics2D.Raycast(start, testDirection, 1f, groundLayer)) {
+				if (!Physics2D.Raycast(start, groundDirection, 1f, groundLayer)) {
 					return start;
 				}
 			}

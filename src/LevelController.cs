@@ -210,8 +210,8 @@ public class LevelController : MonoBehaviour
     public void SetSetupInStart()
     {
         EnemyController[] objects = GameObject.FindObjectsOfType<EnemyController>();
-        foreach (EnemyController go in objects) {
-            go.SetupInStart = true;
+        foreach (EnemyController enemy in objects) {
+            enemy.SetupInStart = true;
         }
     }
 

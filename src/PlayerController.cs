@@ -323,13 +323,13 @@ public class PlayerController : MonoBehaviour
     {
         // Each sprite array is indexed by window: the gunWindow entry can show the gun, the other
         // entry never does.
-        int left = (int)gunWindow;
-        int right = 1 - left;
+        int gunIndex = (int)gunWindow;
+        int otherIndex = 1 - gunIndex;
 
-        leftArmSprite[left].sprite = HasGun ? leftArmWGun : leftArmWOGun;
-        leftArmSprite[right].sprite = leftArmWOGun;
-        rightArmSprite[left].sprite = HasGun ? rightArmWGun : rightArmWOGun;
-        rightArmSprite[right].sprite = rightArmWOGun;
+        leftArmSprite[gunIndex].sprite = HasGun ? leftArmWGun : leftArmWOGun;
+        leftArmSprite[otherIndex].sprite = leftArmWOGun;
+        rightArmSprite[gunIndex].sprite = HasGun ? rightArmWGun : rightArmWOGun;
+        rightArmSprite[otherIndex].sprite = rightArmWOGun;
     }
 
     private void UngroundedUpdate()

@@ -15,7 +15,7 @@ public class Spiker : MonoBehaviour
     private Vector2 center = Vector2.zero;
     private Vector2 playerOffset = new Vector2(0.5f, 1f);
 
-    private float shootElapsed;
+    private float shootCooldown;
 
     [SerializeField] private GameObject purplePrefab;
     [SerializeField] private GameObject greenPrefab;
@@ -45,16 +45,15 @@ public class Spiker : MonoBehaviour
             return;
         }
 
-        // shootElapsed counts down the cooldown and is clamped at zero so it cannot build up
-        // credit.
-        shootElapsed -= Time.deltaTime;
+        // The cooldown is clamped at zero so it cannot build up credit.
+        shootCooldown -= Time.deltaTime;
 
-        if (shootElapsed < 0.0f)
+        if (shootCooldown < 0.0f)
         {
-            shootElapsed = 0.0f;
+            shootCooldown = 0.0f;
         }
 
-        if (shootElapsed > 0.0f)
+        if (shootCooldown > 0.0f)
         {
             return;
         }
@@ -74,14 +73,14 @@ public class Spiker : MonoBehaviour
 
         if (Vector2.Distance(center, playerPos) <= shootDistance && !enemyController.isDying)
         {
-            shootElapsed = shootDelay;
+            shootCooldown = shootDelay;
 
             // Spawns 0.75 units out along the aim so the projectile starts clear of the spiker.
             Vector2 spawnPos = center + (dir * 0.75f);
 
-            GameObject gameObject = GameObject.Instantiate(prefabToUse, spawnPos, Quaternion.identity);
+            GameObject projectileGO = GameObject.Instantiate(prefabToUse, spawnPos, Quaternion.identity);
 
-            Projectile projectile = gameObject.GetComponent<Projectile>();
+            Projectile projectile = projectileGO.GetComponent<Projectile>();
             projectile.Direction = dir;
         }
     }
