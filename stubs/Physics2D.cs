@@ -40,12 +40,9 @@ namespace UnityEngine
 
         internal void GetBounds(out Vector2 min, out Vector2 max)
         {
-            Vector2 scale = transform.lossyScale;
-            Vector2 a = Vector2.Scale(LocalMin() + offset, scale);
-            Vector2 b = Vector2.Scale(LocalMax() + offset, scale);
             Vector2 p = transform.position;
-            min = p + new Vector2(System.Math.Min(a.x, b.x), System.Math.Min(a.y, b.y));
-            max = p + new Vector2(System.Math.Max(a.x, b.x), System.Math.Max(a.y, b.y));
+            min = p + LocalMin() + offset;
+            max = p + LocalMax() + offset;
         }
     }
 

@@ -10,7 +10,6 @@ namespace UnityEngine
 
         public Vector3 localPosition = Vector3.zero;
         public Quaternion localRotation = Quaternion.identity;
-        public Vector3 localScale = new Vector3(1f, 1f, 1f);
 
         public Transform parent { get { return parentTransform; } }
 
@@ -34,9 +33,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// Nothing in this stand-in is scaled.
+        /// </summary>
         public Vector3 lossyScale
         {
-            get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); }
+            get { return new Vector3(1f, 1f, 1f); }
         }
 
         public Vector3 position
@@ -45,16 +47,14 @@ namespace UnityEngine
                 if (parentTransform == null) {
                     return localPosition;
                 }
-                return parentTransform.position + parentTransform.rotation * Vector3.Scale(parentTransform.lossyScale, localPosition);
+                return parentTransform.position + parentTransform.rotation * localPosition;
             }
             set {
                 if (parentTransform == null) {
                     localPosition = value;
                     return;
                 }
-                Vector3 local = Quaternion.Inverse(parentTransform.rotation) * (value - parentTransform.position);
-                Vector3 scale = parentTransform.lossyScale;
-                localPosition = new Vector3(local.x / scale.x, local.y / scale.y, local.z / scale.z);
+                localPosition = Quaternion.Inverse(parentTransform.rotation) * (value - parentTransform.position);
             }
         }
 
